@@ -31,20 +31,20 @@ internal static class Extensions {
 public static class FindLightsFuel {
     [HarmonyPrefix]
     [HarmonyPatch(typeof(Fireplace), nameof(Fireplace.Interact))]
-    private static void Fireplace_Interact(Fireplace __instance, Humanoid user, bool hold, ref bool __runOriginal) {
+    private static bool Fireplace_Interact(Fireplace __instance, Humanoid user, bool hold) {
         Log.Info("Interact with " + __instance.m_piece.m_name);
         var fuel = __instance.m_nview.GetZDO().GetFloat(ZDOVars.s_fuel, 0f);
         if (__instance.m_infiniteFuel || !__instance.m_canRefill || (__instance.m_canTurnOff && fuel > 0f))
-            return;
+            return true;
 
         string itemName = __instance.m_fuelItem?.GetName();
         if (itemName == null)
-            return;
+            return true;
 
         if (!__instance.IsFuelDaysFull()) {
             // A player already carrying fuel gets the normal refuel, with no search.
             if (user.GetInventory().HaveItem(itemName))
-                return;
+                return true;
 
             // Looks toward the closest watched chest within FuelSearchRange that holds the fuel.
             // The normal Interact still runs afterwards.
@@ -55,7 +55,8 @@ public static class FindLightsFuel {
             Log.Info("Can not add more fuel");
             var text = Localization.instance.Localize("$msg_cantaddmore", itemName);
             Player.m_localPlayer.Message(MessageHud.MessageType.Center, text);
-            __runOriginal = false;
+            return false;
         }
+        return true;
     }
 }

@@ -8,7 +8,7 @@ using BelriRix;
 namespace EvsaNex
 {
     /// <summary>
-    /// Prefixes replace vanilla behaviour by setting __runOriginal to false.
+    /// Prefixes replace vanilla behaviour by returning false.
     /// </summary>
     [HarmonyPatch(typeof(Sign))]
     internal static class SignPatch
@@ -28,13 +28,12 @@ namespace EvsaNex
 
         [HarmonyPrefix]
         [HarmonyPatch(nameof(Sign.GetHoverText))]
-        private static void GetHoverText(Sign __instance, ref bool __runOriginal, ref string __result)
+        private static bool GetHoverText(Sign __instance, ref string __result)
         {
             // Before initialization, vanilla hover text is kept so menus keep working.
             if (!ZenPlugin.Initialized)
-                return; // break menus
+                return true; // break menus
 
-            __runOriginal = false;
             Sb.Clear();
 
             Sb.Append(__instance.m_name);
@@ -81,29 +80,28 @@ namespace EvsaNex
 
             // Localize resolves the $ tokens appended above.
             __result = Sb.ToString().Localize();
+            return false;
         }
 
         [HarmonyPrefix]
         [HarmonyPatch(nameof(Sign.Interact))]
-        public static void Interact(Sign __instance, ref bool __runOriginal, ref bool __result, Humanoid character,
+        public static bool Interact(Sign __instance, ref bool __result, Humanoid character,
             bool hold, bool alt)
         {
             var comp = SignItem.Lookup(__instance);
 
-            __runOriginal = false;
             // Without ward access nothing happens. An unassigned sign falls through to vanilla
             // text editing.
             if (!__instance.CanAccessWard())
             {
                 __result = false;
-                return;
+                return false;
             }
 
             if (!comp.IsAssignedItem)
             {
-                __runOriginal = true;
                 __result = true;
-                return;
+                return true;
             }
 
             // interacting with item:
@@ -116,38 +114,38 @@ namespace EvsaNex
             }
 
             __result = false;
+            return false;
         }
 
         // assign new item to sign or remove if same
         [HarmonyPrefix]
         [HarmonyPatch(nameof(Sign.UseItem))]
         [HarmonyPriority(Priority.VeryLow)]
-        private static void UseItem(Sign __instance, ref bool __runOriginal, ref bool __result, ItemDrop.ItemData item)
+        private static bool UseItem(Sign __instance, bool __runOriginal, ref bool __result, ItemDrop.ItemData item)
         {
             // VeryLow priority runs this after other prefixes. If one of them already cancelled
             // the original, leave its result.
             if (!__runOriginal)
-                return; // this is the post function.  The patch function already ran and doesn't get to run
+                return false; // this is the post function.  The patch function already ran and doesn't get to run
 
-            // Rejected items return with __runOriginal still true, so vanilla handles them.
+            // Rejected items return true, so vanilla handles them.
             if (Configs.StackableOnly.Value && !item.IsStackable())
             {
                 Log.Info($"Configured to only allow stackable items");
-                return;
+                return true;
             }
 
             if (Configs.IgnoredItems.Value.Contains(item.GetPrefabName()))
             {
                 Log.Info($"Configured to explicitly ignore assignment of: {item.GetPrefabName()}");
-                return;
+                return true;
             }
 
             // Once an item is accepted, the result is true even when ward access is refused below.
             __result = true;
-            __runOriginal = false;
 
             if (!__instance.CanAccessWard(true))
-                return;
+                return false;
 
             var comp = SignItem.Lookup(__instance);
             // Compares display names, so using the same item again clears the sign.
@@ -155,6 +153,7 @@ namespace EvsaNex
                 comp.ResetSign();
             else
                 comp.AssignItem(item);
+            return false;
         }
 
         // small caps when the sign text starts with a capitalized word

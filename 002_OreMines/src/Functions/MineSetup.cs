@@ -16,6 +16,7 @@ namespace OreMines.Functions
     /// registers from the asset bundle. InitMine needs the game's own prefabs through ZNetScene and
     /// edits the same prefab objects later.
     /// </summary>
+    [HarmonyPatch]
     public static class MineSetup
     {
         private static AssetBundle _mineBundle;
@@ -758,6 +759,14 @@ namespace OreMines.Functions
             ItemManager.PrefabManager.RegisterPrefab(_mineBundle, "bom_sfx_metalgate_open");
         }
         
+        /// <summary>
+        /// Runs InitMine when the game's ZNetScene wakes with its prefabs, the keys registered in
+        /// Init among them.
+        /// </summary>
+        [HarmonyPostfix]
+        [HarmonyPatch(typeof(ZNetScene), nameof(ZNetScene.Awake))]
+        private static void ZNetScene_Awake(ZNetScene __instance) => InitMine(__instance);
+
         /// <summary>
         /// Second phase. It takes the ZNetScene whose prefab table holds the game's items (Flint,
         /// Stone, the ores, CryptKey) and the keys registered in Init. Init must have run first:

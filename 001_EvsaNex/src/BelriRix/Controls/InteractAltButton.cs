@@ -34,7 +34,7 @@ internal static class InteractAltButton {
         }
         btn_init.AddButton(KeyCode.None);
 
-        AllaTor.Instance.RegisterInputs += () => {
+        ZenPlugin.Instance.RegisterInputs += () => {
             Log.Message("Register Inputs: InteractAlt", "CreateInteractAlt");
 
             // Clears bindings first, so each RegisterInputs run rebuilds the list instead of
