@@ -1,4 +1,4 @@
-// Stand-in for Jotunn: the plug-in entry, network compatibility attribute and asset bundle loading. Not Jotunn's code.
+// Stand-in for Jotunn: plug-in entry, config-manager tags, network compatibility attribute and asset bundle loading. Not Jotunn's code.
 using System;
 using System.Linq;
 using System.Reflection;

@@ -19,11 +19,7 @@ namespace UnityEngine
             if (!shaders.TryGetValue(name, out var s) || s.destroyed) shaders[name] = s = new Shader { name = name, isAsset = true };
             return s;
         }
-        public static int PropertyToID(string name)
-        {
-            if (!ids.TryGetValue(name, out int i)) { ids[name] = i = idNames.Count; idNames.Add(name); }
-            return i;
-        }
+        public static int PropertyToID(string name) { if (!ids.TryGetValue(name, out int i)) { ids[name] = i = idNames.Count; idNames.Add(name); } return i; }
         internal static string IdName(int id) => id >= 0 && id < idNames.Count ? idNames[id] : "";
     }
 
@@ -42,15 +38,19 @@ namespace UnityEngine
         internal override Object CloneObject() => new Material(this);
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public bool HasProperty(string name) => props.ContainsKey(name); public bool HasProperty(int nameID) => HasProperty(Shader.IdName(nameID));
+        public bool HasProperty(string name) => props.ContainsKey(name);
+        public bool HasProperty(int nameID) => HasProperty(Shader.IdName(nameID));
         public void SetColor(string name, Color value) => props[name] = value;
         public void SetColor(int nameID, Color value) => SetColor(Shader.IdName(nameID), value);
         public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : default;
-        public Color GetColor(int nameID) => GetColor(Shader.IdName(nameID)); public void SetFloat(string name, float value) => props[name] = value;
+        public Color GetColor(int nameID) => GetColor(Shader.IdName(nameID));
+        public void SetFloat(string name, float value) => props[name] = value;
         public void SetFloat(int nameID, float value) => SetFloat(Shader.IdName(nameID), value);
         public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0;
-        public float GetFloat(int nameID) => GetFloat(Shader.IdName(nameID)); public void SetInt(string name, int value) => SetFloat(name, value);
-        public int GetInt(string name) => (int)GetFloat(name); public void SetTexture(string name, Texture value) => props[name] = value;
+        public float GetFloat(int nameID) => GetFloat(Shader.IdName(nameID));
+        public void SetInt(string name, int value) => SetFloat(name, value);
+        public int GetInt(string name) => (int)GetFloat(name);
+        public void SetTexture(string name, Texture value) => props[name] = value;
         public Texture GetTexture(string name) => props.TryGetValue(name, out var v) ? v as Texture : null;
         public void EnableKeyword(string keyword) { if (!IsKeywordEnabled(keyword)) shaderKeywords = shaderKeywords.Append(keyword).ToArray(); }
         public void DisableKeyword(string keyword) => shaderKeywords = shaderKeywords.Where(k => k != keyword).ToArray();
