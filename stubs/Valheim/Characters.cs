@@ -52,7 +52,7 @@ public class Character : MonoBehaviour, Hoverable
     public bool IsTamed() => m_nview && m_nview.GetZDO().GetBool(ZDOVars.s_tamed);
     public void SetTamed(bool tamed) => m_nview.GetZDO().Set(ZDOVars.s_tamed, tamed);
     public virtual bool IsPlayer() => false;
-    public virtual string GetHoverText() => Localization.instance.Localize(m_name);
+    public virtual string GetHoverText() => GetComponent<Tameable>() is { } tameable ? tameable.GetHoverText() : Localization.instance.Localize(m_name);
     public virtual string GetHoverName() => Localization.instance.Localize(m_name);
 
     public virtual void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null) { }
@@ -130,7 +130,7 @@ public class Player : Humanoid
             if (ZInput.GetButtonDown("Use") && m_hovering) Interact(m_hovering, false, false);
             else if (ZInput.GetButton("Use") && ZInput.GetButtonPressedTimer("Use") > 0.2f && m_hovering) Interact(m_hovering, true, false);
         }
-        SetControls(m_moveDir, false, false, false, false, false, false, false, false, ZInput.GetButton("Crouch"), false, false, false);
+        SetControls(m_moveDir, false, false, false, false, false, false, false, ZInput.GetButton("Crouch"), false, false, false, false);
     }
 
     public void UpdateStats() { }

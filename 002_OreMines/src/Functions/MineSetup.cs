@@ -768,6 +768,77 @@ namespace OreMines.Functions
         private static void ZNetScene_Awake(ZNetScene __instance) => InitMine(__instance);
 
         /// <summary>
+        /// The mine location a proxy holds, or null. All sixteen share the group "OreMines".
+        /// </summary>
+        private static ZoneSystem.ZoneLocation Mine(LocationProxy proxy)
+        {
+            var location = proxy ? ZoneSystem.instance.GetLocation(proxy.m_nview.GetZDO().GetInt(ZoneSystem.s_location)) : null;
+            return location?.m_group == "OreMines" ? location : null;
+        }
+
+        [HarmonyPrefix]
+        [HarmonyPatch(typeof(Door), nameof(Door.Interact))]
+        private static void Door_Interact_Prefix(Door __instance, out bool __state) => __state = __instance.IsOpen();
+
+        /// <summary>
+        /// With Consumable Keys On, a mine's door that this interact opened with its key takes
+        /// one key from the opener.
+        /// </summary>
+        [HarmonyPostfix]
+        [HarmonyPatch(typeof(Door), nameof(Door.Interact))]
+        private static void Door_Interact(Door __instance, Humanoid character, bool __state)
+        {
+            if (Plugin._consumableKeys.Value == Plugin.Toggle.On && !__state && __instance.IsOpen() && __instance.m_keyItem &&
+                Mine(__instance.GetComponentInParent<LocationProxy>()) != null)
+            {
+                character.GetInventory().RemoveItem(__instance.m_keyItem.m_itemData.m_shared.m_name, 1);
+            }
+        }
+
+        /// <summary>
+        /// Runs each time a mine loads. The first time, it stores the day and rolls each ore vein
+        /// against Ore Veins Spawn Chance; the veins that lose stay gone on later loads. With
+        /// Enable Mine Reset On, once Reset Day days have passed, the mine is generated anew in
+        /// its place, so its veins are back and rolled again and its spawners spawn again.
+        /// </summary>
+        [HarmonyPostfix]
+        [HarmonyPatch(typeof(LocationProxy), nameof(LocationProxy.SpawnLocation))]
+        private static void LocationProxy_SpawnLocation(LocationProxy __instance)
+        {
+            var location = Mine(__instance);
+            if (location == null)
+            {
+                return;
+            }
+            var zdo = __instance.m_nview.GetZDO();
+            int day = zdo.GetInt("BOM_MineDay", -1);
+            if (day < 0)
+            {
+                zdo.Set("BOM_MineDay", EnvMan.instance.GetCurrentDay());
+            }
+            else if (Plugin._enableReset.Value == Plugin.Toggle.On && EnvMan.instance.GetCurrentDay() - day >= Plugin._resetDay.Value)
+            {
+                ZNetScene.instance.Destroy(__instance.gameObject);
+                ZoneSystem.instance.SpawnLocation(location, zdo.GetPosition(), zdo.m_rotation);
+                return;
+            }
+            // The ore veins are the parts InitMine gives drops to.
+            var veins = new List<Component>(__instance.m_instance.GetComponentsInChildren<MineRock>());
+            veins.AddRange(__instance.m_instance.GetComponentsInChildren<DropOnDestroyed>());
+            for (int i = 0; i < veins.Count; i++)
+            {
+                if (day < 0)
+                {
+                    zdo.Set("BOM_Vein" + i, Random.Range(0f, 100f) <= Plugin._oreSpawnChance.Value);
+                }
+                if (!zdo.GetBool("BOM_Vein" + i))
+                {
+                    Object.Destroy(veins[i].gameObject);
+                }
+            }
+        }
+
+        /// <summary>
         /// Second phase. It takes the ZNetScene whose prefab table holds the game's items (Flint,
         /// Stone, the ores, CryptKey) and the keys registered in Init. Init must have run first:
         /// the sixteen prefab fields are only set there, and a null field makes the first
