@@ -10,7 +10,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool asset, active = true; // asset: only meaningful on a hierarchy root
         readonly Transform tr;
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
             : this(name, components.FirstOrDefault(t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform), false)
@@ -21,10 +20,6 @@ namespace UnityEngine
         // Stand-in only: creates a prefab/asset GameObject (not placed in the scene, gets no messages).
         public static GameObject CreateAsset(string name) => new GameObject(name, typeof(Transform), true) { isAsset = true };
         public Transform transform => tr;
-        public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public bool CompareTag(string tag) => this.tag == tag;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (tr.parentT is null || tr.parentT.gameObject.activeInHierarchy);
         internal bool Placed => !destroyed && !tr.root.gameObject.asset;
@@ -42,9 +37,6 @@ namespace UnityEngine
                     Debug.LogWarning($"Can't add component '{componentType.Name}' to {name} because such a component is already added to the game object!");
                     return null;
                 }
-            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (rt != null && GetComponent(rt) is null) AddComponent(rt);
             var c = Raw(componentType);
             if (InWorld) Lifecycle.Wake(c);
             return c;
@@ -52,13 +44,11 @@ namespace UnityEngine
         public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => Tree(includeInactive).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Tree(includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
         public T GetComponentInParent<T>() => Ancestors().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-        public T[] GetComponentsInParent<T>() => Ancestors().SelectMany(g => g.components).OfType<T>().ToArray();
         IEnumerable<GameObject> Tree(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) yield break;
@@ -67,26 +57,13 @@ namespace UnityEngine
                 foreach (var g in ch.gameObject.Tree(includeInactive)) yield return g;
         }
         IEnumerable<GameObject> Ancestors() { for (var t = tr; !(t is null); t = t.parentT) yield return t.gameObject; }
-        // Placed, active objects only; "a/b" matches a path of names ending at the object ("/a/b": a must be a root).
-        public static GameObject Find(string name)
-        {
-            bool rooted = name.StartsWith("/");
-            var parts = name.Trim('/').Split('/');
-            foreach (var o in Live())
-            {
-                if (!(o is GameObject g) || !g.InWorld) continue;
-                var t = g.tr; bool ok = true;
-                for (int i = parts.Length - 1; i >= 0 && ok; i--) { ok = !(t is null) && t.name == parts[i]; t = t?.parentT; }
-                if (ok && (!rooted || t is null)) return g;
-            }
-            return null;
-        }
         // Children first, then own components; detaches from the parent.
         internal override void DestroyNow()
         {
             foreach (var ch in tr.children.ToArray())
                 if (!ch.gameObject.dying) { ch.gameObject.dying = true; ch.gameObject.DestroyNow(); }
-            foreach (var c in components.ToArray()) c.Teardown();
+            foreach (var c in components.ToArray()) c.Teardown(siblingsAlive: true);
+            foreach (var c in components) c.destroyed = true;
             components.Clear(); destroyed = true; tr.Attach(null);
         }
     }

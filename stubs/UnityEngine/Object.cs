@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Object base class, object registry, Instantiate/Destroy, Resources, ScriptableObject. Not Unity's code.
+// Stand-in for the Unity engine (UnityEngine): Object base class, object registry, Instantiate/Destroy, Resources. Not Unity's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,22 +8,15 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None, InstanceID }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
-        static int nextId;
-        static readonly List<Object> registry = new List<Object>(); // every live Object, in creation (= id) order
-        int id;
+        static readonly List<Object> registry = new List<Object>(); // every live Object, in creation order
         string objName = "";
         internal bool destroyed, dying, isAsset;
-        public Object() { id = ++nextId; registry.Add(this); }
+        public Object() { registry.Add(this); }
         public virtual string name { get => objName; set => objName = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
@@ -37,42 +30,31 @@ namespace UnityEngine
         internal virtual void DestroyNow() => destroyed = true;
         // Destruction is immediate in this stand-in (Unity defers it to the end of the frame).
         public static void Destroy(Object obj) { if (!Dead(obj) && !obj.dying) { obj.dying = true; obj.DestroyNow(); } }
-        public static void Destroy(Object obj, float t) => Destroy(obj);
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Destroy(obj);
-        public static void DontDestroyOnLoad(Object target) { }
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Live().OfType<T>().Where(o => o.InScene()).ToArray();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsByType<T>(FindObjectsSortMode.None);
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation);
-        // Non-hierarchy objects (materials, textures...) are cloned shallowly; Material overrides.
-        internal virtual Object CloneObject() { var c = (Object)MemberwiseClone(); c.id = ++nextId; c.destroyed = c.dying = c.isAsset = false; registry.Add(c); return c; }
         static Object Clone(Object original, Transform parent, bool place, Vector3 pos, Quaternion rot)
         {
             if (Dead(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo is null) { var o = original.CloneObject(); o.name = original.name + "(Clone)"; return o; }
+            var srcGo = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var root = CloneTree(srcGo, null, map);
             root.name = srcGo.name + "(Clone)";
             foreach (var kv in map.ToArray()) if (kv.Key is Component sc) CopyFields(sc, kv.Value, sc.GetType(), false, map, 0);
             root.asset = false;
             if (!(parent is null) && !parent.destroyed) root.transform.Attach(parent);
-            if (place) root.transform.SetPositionAndRotation(pos, rot);
+            if (place) { root.transform.position = pos; root.transform.rotation = rot; }
             if (root.InWorld) Lifecycle.Activate(root);
             return map[original];
         }
         // Builds the copy as an asset-rooted hierarchy so no messages run until it is complete.
         static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, src.transform.GetType(), parent is null) { active = src.active, tag = src.tag, layer = src.layer, hideFlags = src.hideFlags };
+            var go = new GameObject(src.name, src.transform.GetType(), parent is null) { active = src.active };
             Transform st = src.transform, dt = go.transform;
-            dt.localPosition = st.localPosition; dt.localRotation = st.localRotation; dt.localScale = st.localScale;
+            dt.localPosition = st.localPosition; dt.localRotation = st.localRotation;
             if (!(parent is null)) dt.Attach(parent);
             map[src] = go; map[st] = dt;
             foreach (var c in src.components.Where(c => !(c is Transform)))
@@ -121,12 +103,5 @@ namespace UnityEngine
     {
         // Everything alive, including assets/prefabs and inactive objects.
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.Live().OfType<T>().ToArray();
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
-        { var so = (ScriptableObject)Activator.CreateInstance(type, true); Lifecycle.Send(so, "Awake"); Lifecycle.Send(so, "OnEnable"); return so; }
     }
 }
