@@ -31,7 +31,7 @@ public class LoadTests : InWorld
     {
         var sep = Path.DirectorySeparatorChar;
         var cfg = Path.Combine(AppContext.BaseDirectory.Replace($"{sep}tests{sep}bin{sep}", $"{sep}host{sep}bin{sep}"), "BepInEx", "config", "RenvoTro.EvsaNex.cfg");
-        File.Delete(cfg);
+        if (File.Exists(cfg)) File.Delete(cfg);
         var log = RunHost();
         foreach (var line in new[] { "Loading [EvsaNex 1.0.5]", "Loading [OreMines 1.1.3]", "EvsaNex 1.0.5 loaded", "World start", "Shutdown", "Quit" })
             Assert.Contains(line, log);
