@@ -86,11 +86,7 @@ public class Inventory
         }
         while (amount > 0 && FindEmptySlot(out var pos))
         {
-            var item = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
-            item.m_shared = shared;
-            item.m_dropPrefab = prefab;
-            item.m_stack = Math.Min(amount, shared.m_maxStackSize);
-            item.m_gridPos = pos;
+            var item = NewItem(prefab, Math.Min(amount, shared.m_maxStackSize), pos);
             amount -= item.m_stack;
             m_inventory.Add(item);
         }
@@ -141,6 +137,16 @@ public class Inventory
         Changed();
     }
 
+    /// <summary>A stack made from the prefab; like every item of that prefab, it shares the prefab's data.</summary>
+    private static ItemDrop.ItemData NewItem(GameObject prefab, int stack, Vector2i pos)
+    {
+        var item = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
+        item.m_dropPrefab = prefab;
+        item.m_stack = stack;
+        item.m_gridPos = pos;
+        return item;
+    }
+
     private bool FindEmptySlot(out Vector2i pos)
     {
         for (int y = 0; y < m_height; y++)
@@ -169,11 +175,7 @@ public class Inventory
             var parts = entry.Split(':');
             var prefab = ObjectDB.instance ? ObjectDB.instance.GetItemPrefab(parts[0]) : null;
             if (!prefab) continue;
-            var item = prefab.GetComponent<ItemDrop>().m_itemData.Clone();
-            item.m_dropPrefab = prefab;
-            item.m_stack = int.Parse(parts[1]);
-            item.m_gridPos = new Vector2i(int.Parse(parts[2]), int.Parse(parts[3]));
-            m_inventory.Add(item);
+            m_inventory.Add(NewItem(prefab, int.Parse(parts[1]), new Vector2i(int.Parse(parts[2]), int.Parse(parts[3]))));
         }
         Changed();
     }

@@ -320,14 +320,6 @@ public class MineRock : MonoBehaviour
 public class DropOnDestroyed : MonoBehaviour
 {
     public DropTable m_dropWhenDestroyed = new();
-
-    public List<GameObject> OnDestroyed()
-    {
-        var drops = m_dropWhenDestroyed.GetDropList();
-        foreach (var drop in drops) Instantiate(drop, transform.position, Quaternion.identity);
-        Destroy(gameObject);
-        return drops;
-    }
 }
 
 /// <summary>Places its creature once, unless that creature still lives.</summary>
