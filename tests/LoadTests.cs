@@ -46,7 +46,7 @@ public class LoadTests : InWorld
     public void EvsaNex_HasItsSettingsAndPatches_AndBuildsAndRemovesItsPartsWithTheWorld()
     {
         var config = Plugins.Config("RenvoTro.EvsaNex");
-        Assert.Equal(12, Settings("RenvoTro.EvsaNex").Length);
+        Assert.Equal(11, Settings("RenvoTro.EvsaNex").Length);
         Assert.Equal(new[] { "Fuel", "General", "Input" }, config.Keys.Select(k => k.Section).Distinct().OrderBy(s => s));
         Assert.All(config.Values, e => Assert.Equal(e.DefaultValue, e.BoxedValue));
         Assert.Contains("RenvoTro.EvsaNex", Harmony.GetPatchInfo(AccessTools.Method(typeof(Sign), nameof(Sign.GetHoverText))).Owners);
@@ -61,7 +61,6 @@ public class LoadTests : InWorld
         GameRunner.LeaveWorld();
         Assert.Empty(ContainerWatcher.All);
         Assert.Empty(Resources.FindObjectsOfTypeAll<SignItem>());
-        Assert.False(Assets.SpriteDiffuse);
 
         GameRunner.EnterWorld(sameWorld: true);
         Frame.Step();
@@ -69,6 +68,13 @@ public class LoadTests : InWorld
         Assert.True(sign.transform.Find("EvsaNex").GetComponent<SignItem>());
         Assert.Single(ContainerWatcher.All);
         Assert.True(KeyHints.instance.m_inventoryHints.transform.Find("EvsaNex_InventorySearch"));
+
+        chest = UnityEngine.Object.FindObjectsByType<Container>(FindObjectsSortMode.None).Single().gameObject;
+        var renderer = chest.AddComponent<Renderer>();
+        chest.GetComponent<Container>().GetInventory().AddItem(GameRunner.Prefab("Wood"), 1);
+        Frame.Run(0.2f);
+        Player.Interact(Place("fire_pit", Vector3.one * 3), false, false);
+        Assert.Contains(renderer.sharedMaterials, m => m.name == "OutlineFill");
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for BepInEx: log sources and the console log line format. Not BepInEx's code.
+// Stand-in for BepInEx: log sources and the console log line format; the console leaves Debug lines out,
+// as BepInEx's default console levels do. Not BepInEx's code.
 using System;
 
 namespace BepInEx.Logging
@@ -10,7 +11,10 @@ namespace BepInEx.Logging
         public string SourceName { get; }
         public ManualLogSource(string sourceName) { SourceName = sourceName; }
 
-        public void Log(LogLevel level, object data) => Console.Out.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
+        public void Log(LogLevel level, object data)
+        {
+            if (level != LogLevel.Debug) Console.Out.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
+        }
         public void LogError(object data) => Log(LogLevel.Error, data);
         public void LogWarning(object data) => Log(LogLevel.Warning, data);
         public void LogMessage(object data) => Log(LogLevel.Message, data);

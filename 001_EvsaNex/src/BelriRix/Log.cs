@@ -1,7 +1,7 @@
 namespace BelriRix;
 
 /// <summary>
-/// Writes to the running plug-in's BepInEx log. Debug lines are written only with Debug Logging on.
+/// Writes to the running plug-in's BepInEx log.
 /// </summary>
 public static class Log
 {
@@ -10,9 +10,5 @@ public static class Log
     public static void Error(string message) => ZenPlugin.Instance.LogSource.LogError(message);
     public static void Message(string message, string context) => ZenPlugin.Instance.LogSource.LogMessage($"[{context}] {message}");
 
-    public static void Debug(string message)
-    {
-        if (ZenPlugin.DebugLogging?.Value == true)
-            ZenPlugin.Instance.LogSource.LogDebug(message);
-    }
+    public static void Debug(string message) => ZenPlugin.Instance.LogSource.LogDebug(message);
 }

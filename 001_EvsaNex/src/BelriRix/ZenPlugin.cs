@@ -1,6 +1,5 @@
 using System;
 using BepInEx;
-using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
 using BelriRix.Controls;
@@ -21,7 +20,6 @@ public abstract class ZenPlugin : BaseUnityPlugin
     /// <summary>Raised by the game's input set-up, after its default bindings.</summary>
     public event Action RegisterInputs;
 
-    internal static ConfigEntry<bool> DebugLogging;
     private static bool _titleShown;
     private Harmony _harmony;
 
@@ -33,8 +31,6 @@ public abstract class ZenPlugin : BaseUnityPlugin
     private void Awake()
     {
         Instance = this;
-        DebugLogging = BelriRix.Config.DefineConfig(false, "General", "Debug Logging", false, null,
-            "Write debug lines to the log.");
         Setup();
         _harmony = new Harmony(Info.Metadata.GUID);
         _harmony.PatchAll(GetType().Assembly);

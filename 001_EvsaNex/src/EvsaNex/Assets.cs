@@ -27,9 +27,9 @@ public static class Assets {
 
     public static void Unload() {
         try {
-            // Passing true also destroys the loaded materials. A second call fails and is only
-            // logged.
-            Bundle.Unload(true);
+            // Passing false keeps the loaded materials for the next world. A second call fails and
+            // is only logged.
+            Bundle.Unload(false);
         } catch {
             Log.Info("Assets already unloaded.");
         }
