@@ -15,11 +15,12 @@ public class LoadTests : InWorld
     private static string[] Settings(string guid) =>
         File.ReadAllLines(Path.Combine(Plugins.ConfigDir, guid + ".cfg")).Where(l => Regex.IsMatch(l, "^[^#\\[].* = ")).ToArray();
 
+    private static readonly char Sep = Path.DirectorySeparatorChar;
+    private static readonly string HostDir = AppContext.BaseDirectory.Replace($"{Sep}tests{Sep}bin{Sep}", $"{Sep}host{Sep}bin{Sep}");
+
     private static string RunHost()
     {
-        var sep = Path.DirectorySeparatorChar;
-        var host = AppContext.BaseDirectory.Replace($"{sep}tests{sep}bin{sep}", $"{sep}host{sep}bin{sep}");
-        var run = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(host, "host.dll")) { RedirectStandardOutput = true, WorkingDirectory = host })!;
+        var run = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(HostDir, "host.dll")) { RedirectStandardOutput = true, WorkingDirectory = HostDir })!;
         var log = run.StandardOutput.ReadToEnd();
         run.WaitForExit();
         Assert.Equal(0, run.ExitCode);
@@ -29,8 +30,7 @@ public class LoadTests : InWorld
     [Fact]
     public void Host_LoadsBothPlugins_PassesAWorld_AndClampsTheFileOnTheNextStart()
     {
-        var sep = Path.DirectorySeparatorChar;
-        var cfg = Path.Combine(AppContext.BaseDirectory.Replace($"{sep}tests{sep}bin{sep}", $"{sep}host{sep}bin{sep}"), "BepInEx", "config", "RenvoTro.EvsaNex.cfg");
+        var cfg = Path.Combine(HostDir, "BepInEx", "config", "RenvoTro.EvsaNex.cfg");
         if (File.Exists(cfg)) File.Delete(cfg);
         var log = RunHost();
         foreach (var line in new[] { "Loading [EvsaNex 1.0.5]", "Loading [OreMines 1.1.3]", "EvsaNex 1.0.5 loaded", "World start", "Shutdown", "Quit" })

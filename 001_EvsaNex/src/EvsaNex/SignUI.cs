@@ -13,7 +13,6 @@ namespace EvsaNex;
 internal static class SignUI
 {
     private static readonly ActionString InventorySearchButton = new("EvsaNex_InventorySearch");
-    private const string KeyHintName = "EvsaNex_InventorySearch";
 
     /// <summary>Binds the button to the configured mouse key and gamepad button.</summary>
     public static void RegisterInputs()
@@ -27,11 +26,11 @@ internal static class SignUI
     public static void CreateKeyHints()
     {
         var hints = GetKeyHints(HintType.Inventory);
-        if (!hints || hints.transform.childCount == 0 || hints.transform.Find(KeyHintName))
+        if (!hints || hints.transform.childCount == 0 || hints.transform.Find(InventorySearchButton.Name))
             return;
 
         var hint = Object.Instantiate(hints.transform.GetChild(0).gameObject, hints.transform);
-        hint.name = KeyHintName;
+        hint.name = InventorySearchButton.Name;
         hint.GetComponentInChildren<TMP_Text>(true).text =
             $"[<color=yellow><b>$KEY_{InventorySearchButton.Name}</b></color>] Search".Localize();
     }
