@@ -80,6 +80,12 @@ public class SignTests : InWorld
         Assert.True(sign.origLayout.activeSelf && !sign.itemLayout.activeSelf);
         Assert.Equal("Sign", sign.vanillaSign.GetText());
         Assert.Equal(0, sign.vanillaSign.m_nview.GetZDO().GetInt(ZDOVars.s_itemPrefab));
+
+        // Another player assigns it while the local player is dead.
+        var wood = Me.GetInventory().GetItem("$item_wood");
+        Object.Destroy(Me.gameObject);
+        sign.AssignItem(wood);
+        Assert.Equal("$item_wood", sign.ItemName);
     }
 
     [Fact]
@@ -147,8 +153,18 @@ public class SignTests : InWorld
         Frame.Run(2f);
         Assert.Equal(10, sign.ItemQty);
 
+        // Its zone unloads and loads again; the first change after that still counts, once.
+        var zdo = a.GetComponent<ZNetView>().GetZDO();
+        a.GetComponent<ZNetView>().ResetZDO();
+        Object.Destroy(a);
+        a = ZNetScene.instance.CreateObject(zdo);
+        Frame.Run(0.2f);
+        Inv(a).AddItem(Wood, 2);
+        Frame.Run(0.12f);
+        Assert.Equal(12, sign.ItemQty);
+
         a.GetComponent<WearNTear>().Destroy();
-        Assert.Equal(0, sign.ItemQty);
+        Assert.Equal((0, 0), (sign.ItemQty, ContainerWatcher.All.Count));
 
         var sign2 = Sign(V(-15, 0), "Wood");
         var b = Chest(V(15, 0), 6);

@@ -143,10 +143,12 @@ public class ZNetView : MonoBehaviour
 
     public void OnDestroy()
     {
-        if (ZNetScene.instance) ZNetScene.instance.m_instances.Remove(m_zdo);
+        if (ZNetScene.instance && m_zdo != null) ZNetScene.instance.m_instances.Remove(m_zdo);
     }
 
     public ZDO GetZDO() => m_zdo;
+    /// <summary>The object leaves the world (destroyed, or its zone unloads): it no longer has a ZDO.</summary>
+    public void ResetZDO() => m_zdo = null;
     public bool IsValid() => m_zdo != null;
     public bool IsOwner() => m_zdo != null && m_zdo.IsOwner();
     public bool HasOwner() => m_zdo != null && m_zdo.m_owner != 0;
@@ -209,7 +211,12 @@ public class ZNetScene : MonoBehaviour
     public void Destroy(GameObject go)
     {
         var nview = go.GetComponent<ZNetView>();
-        if (nview && nview.GetZDO() != null) ZDOMan.instance.DestroyZDO(nview.GetZDO());
+        if (nview && nview.GetZDO() != null)
+        {
+            m_instances.Remove(nview.GetZDO());
+            ZDOMan.instance.DestroyZDO(nview.GetZDO());
+            nview.ResetZDO();
+        }
         UnityEngine.Object.Destroy(go);
     }
 

@@ -39,8 +39,7 @@ public class ContainerWatcher : MonoBehaviour, ISearchable, IRedecorate {
     private Tally<string> ItemTotals {
         get {
             _itemTotalsCache ??= _watchedContainer.GetInventory().SumItemsByName();
-            // If no baseline exists yet, the current totals become the baseline. The next diff
-            // against it is then empty.
+            // Start takes the baseline; until then the current totals become it.
             _itemTotalsLastRevision ??= _itemTotalsCache;
             return _itemTotalsCache;
         }
@@ -87,8 +86,7 @@ public class ContainerWatcher : MonoBehaviour, ISearchable, IRedecorate {
     }
 
     private void Start() {
-        // Ignored watchers remove themselves before joining All. OnDestroy applies the same test,
-        // so they are never removed from it either.
+        // Ignored watchers remove themselves before joining All.
         if (IsIgnored) {
             Log.Debug($"Ignored: {this}, IsBuildCursor: {IsBuildCursor}");
             Destroy(this);
@@ -98,16 +96,17 @@ public class ContainerWatcher : MonoBehaviour, ISearchable, IRedecorate {
         // keep one watcher per object.
         All.Add(this, transform.position);
         RevisionUpdate();
+        _itemTotalsLastRevision = ItemTotals;
         // Polls every 2 s, first after 2 s.
         InvokeRepeating(nameof(CheckIfContainerChanged), 2f, 2f);
         Log.Debug($"Start Watching: {this}");
     }
 
     private void OnDestroy() {
-        if (IsIgnored)
+        // The network view may be reset by now, so the creator can read as none: no IsIgnored here.
+        if (!All.Remove(this))
             return;
 
-        All.Remove(this);
         Log.Debug($"Stop Watching: {this}");
     }
 

@@ -293,7 +293,7 @@ public class SignItem : MonoBehaviour, ISearchable, IRedecorate
     private void RPC_AssignItem(long sender, int itemHash)
     {
         Log.Debug($"Sender: {sender} Player's SessionID: {ZDOMan.GetSessionID()}");
-        Log.Debug("PlayerName: " + Player.m_localPlayer.GetPlayerName());
+        Log.Debug("PlayerName: " + Player.m_localPlayer?.GetPlayerName());
         Log.Debug($"ZNetView Owner? {ZNview.IsOwner()}");
         // Throws on a client whose ObjectDB lacks the prefab. The scan afterwards still needs the
         // local player in range.
