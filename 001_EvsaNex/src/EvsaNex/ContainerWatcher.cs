@@ -96,7 +96,7 @@ public class ContainerWatcher : MonoBehaviour, ISearchable, IRedecorate {
         // keep one watcher per object.
         All.Add(this, transform.position);
         RevisionUpdate();
-        _itemTotalsLastRevision = ItemTotals;
+        _itemTotalsLastRevision = _watchedContainer.GetInventory().SumItemsByName();
         // Polls every 2 s, first after 2 s.
         InvokeRepeating(nameof(CheckIfContainerChanged), 2f, 2f);
         Log.Debug($"Start Watching: {this}");
